@@ -61,7 +61,7 @@ namespace BusinesTemplateReplacer
             doc.Load(file.FullName);
 
             // remove connection info
-            List<String> emptyList = new List<String>(){
+            List<String> elementsToEmpty = new List<String>(){
                 "m_strConnectInfo1",
                 "m_strConnectInfo2",
                 "m_strConnectInfo3",
@@ -75,9 +75,9 @@ namespace BusinesTemplateReplacer
                 "m_strODBCPWD"
             };
 
-            foreach (string listmember in emptyList)
+            foreach (string elementName in elementsToEmpty)
             {
-                XmlNodeList emptyNodes = doc.GetElementsByTagName(listmember);
+                XmlNodeList emptyNodes = doc.GetElementsByTagName(elementName);
                 if (emptyNodes.Count > 0)
                 {
                     emptyNodes[0].InnerText = String.Empty;
